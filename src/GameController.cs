@@ -197,6 +197,8 @@ public class GameController : MonoBehaviour {
 			InvokeRepeating ("CheckForAds", adShowTimeInSeconds, adShowTimeInSeconds);
 		}
 
+		InvokeRepeating ("CheckForMateAttack", mateAttackTimeInSeconds, mateAttackTimeInSeconds);
+
 		Invoke ("PauseGameAfterDelay", 0.5f);
 	}
 
@@ -433,6 +435,8 @@ public class GameController : MonoBehaviour {
 		StartCoroutine (EnableComps());
 
 		StartCoroutine (player.SetupStartingSound());
+
+		CallEnemyGenerator ();
 	}
 
 	IEnumerator EnableComps() {
@@ -445,6 +449,13 @@ public class GameController : MonoBehaviour {
 
 		if (Input.GetKeyDown (KeyCode.Escape)) {
 			Application.Quit();
+		}
+
+		if (saveTime > 0) {
+			saveTime -= Time.deltaTime;
+			if (saveTime <= 0 && MateKilled != null) {
+				MateKilled ();
+			}
 		}
 	}
 
@@ -1019,7 +1030,7 @@ public class GameController : MonoBehaviour {
 	}
 
 	public void StopSaveTimer() {
-		
+		saveTime = 0;
 	}
 
 	void ActivateMountainEnemyClan() {
