@@ -175,7 +175,7 @@ public static class GameScene
 		}
 
 		GameObject cameraObject = Make ("Main Camera", null, new Vector3 (0, 10, -15), "MainCamera");
-		cameraObject.AddComponent<Camera> ().farClipPlane = 120;
+		cameraObject.AddComponent<Camera> ().farClipPlane = 320;
 		KTCamera follow = cameraObject.AddComponent<KTCamera> ();
 		follow.target = playerObject.transform;
 		follow.offset = new Vector3 (0, 10, -15);
@@ -214,7 +214,7 @@ public static class GameScene
 		gc.enemyGenerator = generator;
 		gc.terrain = terrain;
 		gc.adShowTimeInSeconds = 120;
-		gc.mateAttackTimeInSeconds = 90;
+		gc.mateAttackTimeInSeconds = 200;
 		gc.maxTerrainXPos = 1000;
 		gc.maxTerrainZPos = 1000;
 

@@ -50,11 +50,10 @@ public class FamilyMember : MonoBehaviour {
 		return found && !dead;
 	}
 
+	// hurt only: the save timer decides its death
 	public void ApplyDamage () {
-		health -= 10;
-
-		if (health <= 0) {
-			Die ();
+		if (health > 0) {
+			health -= 10;
 		}
 	}
 
