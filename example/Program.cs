@@ -41,7 +41,7 @@ public static class Program
 				Host.Run (Number (w [1]));
 				break;
 			case "press":
-				Press (w [1].Replace ('_', ' '), w [2], w.Length > 3 ? w [3] : null);
+				Press (w [1], w [2], w.Length > 3 ? w [3] : null);
 				break;
 			case "joystick":
 				if (stick == null) {
@@ -65,7 +65,7 @@ public static class Program
 				Host.Print ("unknown command: " + line);
 				break;
 			}
-		} catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException) {
+		} catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException || e is InvalidCastException) {
 			Host.Print ("cannot read \"" + line.Trim () + "\": " + e.Message);
 		}
 	}
