@@ -214,8 +214,6 @@ namespace UnityEngine
 		}
 
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild (int i) { return children [i]; }
 
 		public Vector3 position
 		{
@@ -235,7 +233,6 @@ namespace UnityEngine
 		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public void Rotate (Vector3 eulers) { localRotation = localRotation * Quaternion.Euler (eulers); }
-		public void LookAt (Vector3 point) { forward = point - position; }
 		public Vector3 TransformPoint (Vector3 p) { return position + rotation * p; }
 		public Vector3 InverseTransformPoint (Vector3 p) { return Quaternion.Inverse (rotation) * (p - position); }
 		public Vector3 TransformDirection (Vector3 d) { return rotation * d; }
