@@ -53,9 +53,7 @@ namespace UnityEngine
 
 		internal bool IsVisibleFrom (Camera c)
 		{
-			{
-				return enabled && !destroyed && gameObject.activeInHierarchy && c != null && Vector3.Distance (c.transform.position, transform.position) <= c.farClipPlane;
-			}
+			return enabled && !destroyed && gameObject.activeInHierarchy && c != null && Vector3.Distance (c.transform.position, transform.position) <= c.farClipPlane;
 		}
 	}
 

@@ -89,7 +89,7 @@ namespace UnityEngine
 
 		public T GetComponent<T> () where T : class
 		{
-			return Components.OfType<T> ().FirstOrDefault (c => !(c as Object).destroyed);
+			return Components.OfType<T> ().FirstOrDefault ();
 		}
 
 		public T[] GetComponents<T> () where T : class { return Components.OfType<T> ().ToArray (); }
@@ -99,7 +99,7 @@ namespace UnityEngine
 			List<T> list = new List<T> ();
 			foreach (GameObject g in transform.Hierarchy ()) {
 				if (includeInactive || g.activeInHierarchy) {
-					list.AddRange (g.Components.OfType<T> ().Where (c => !(c as Object).destroyed));
+					list.AddRange (g.Components.OfType<T> ());
 				}
 			}
 			return list.ToArray ();

@@ -355,8 +355,6 @@ namespace EngineHost
 		{
 			GameObject source = original is Component ? ((Component)original).gameObject : (GameObject)original;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object> (ReferenceEqualityComparer.Instance);
-			bool wasLoading = loading;
-			loading = true;
 			GameObject copy = CloneTree (source, map);
 			foreach (KeyValuePair<Object, Object> p in map.ToArray ()) {
 				if (p.Key is Component) {
@@ -364,7 +362,6 @@ namespace EngineHost
 				}
 			}
 			copy.name = source.name + "(Clone)";
-			loading = wasLoading;
 			foreach (Object c in map.Values) {
 				if (c is MonoBehaviour) {
 					behaviours.Add ((MonoBehaviour)c);
