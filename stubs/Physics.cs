@@ -1,5 +1,6 @@
-// Stand-in for Unity's physics (not Unity's code): rigidbodies moved by their velocity, axis-aligned
-// colliders, raycasts, and trigger / collision enter and exit messages each fixed step. No gravity, no response.
+// Stand-in for Unity's physics (not Unity's code): rigidbodies moved by their velocity, then slowed by ground
+// friction (6 units/s² off the horizontal velocity: Unity's default 0.6 times gravity), axis-aligned colliders,
+// raycasts, and trigger / collision enter and exit messages each fixed step. No gravity, no collision response.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -75,6 +76,7 @@ namespace UnityEngine
 
 	public static class Physics
 	{
+		const float groundFriction = 6;
 		internal static Dictionary<(Collider, Collider), bool> contacts = new Dictionary<(Collider, Collider), bool> ();
 
 		static Collider[] Live () { return Host.Objects.SelectMany (g => g.Components.OfType<Collider> ()).Where (c => c.IsLive).ToArray (); }
@@ -95,6 +97,9 @@ namespace UnityEngine
 				RigidbodyConstraints c = r.constraints;
 				r.transform.position += new Vector3 ((c & RigidbodyConstraints.FreezePositionX) != 0 ? 0 : v.x,
 					(c & RigidbodyConstraints.FreezePositionY) != 0 ? 0 : v.y, (c & RigidbodyConstraints.FreezePositionZ) != 0 ? 0 : v.z);
+				float speed = new Vector3 (r.velocity.x, 0, r.velocity.z).magnitude;
+				float k = speed > 0 ? Math.Max (speed - groundFriction * dt, 0) / speed : 0;
+				r.velocity = new Vector3 (r.velocity.x * k, r.velocity.y, r.velocity.z * k);
 			}
 			Collider[] live = Live ();
 			Rigidbody[] bodies = live.Select (c => c.attachedRigidbody).ToArray ();

@@ -36,27 +36,40 @@ public class MovingJoystick
 	public Vector2 joystickValue;
 }
 
-// Easy Touch: an on-screen joystick that sends its events by message to its receiver
+// Easy Touch: an on-screen joystick that sends its events by message to its receiver: the start event when
+// touched, the move event every frame while touched, the end event on release
 public class EasyJoystick : MonoBehaviour
 {
 	public GameObject receiverGameObject;
 	public Vector2 speed = new Vector2 (1, 1);
 	bool touched;
+	Vector2 axis;
 
 	public void ResetTouchIndex () { touched = false; }
 
-	// the host's touch: start and move events, then the end event on release
+	// the host's touch: a new touch sends the start event; while touched it only changes the axis
 	public void Touch (Vector2 axis)
 	{
 		if (!isActiveAndOn) {
 			return;
 		}
-		MovingJoystick move = new MovingJoystick { joystickAxis = axis, joystickValue = new Vector2 (axis.x * speed.x, axis.y * speed.y) };
+		this.axis = axis;
 		if (!touched) {
 			touched = true;
-			receiverGameObject.SendMessage ("On_JoystickMoveStart", move);
+			receiverGameObject.SendMessage ("On_JoystickMoveStart", Moving ());
 		}
-		receiverGameObject.SendMessage ("On_JoystickMove", move);
+	}
+
+	void Update ()
+	{
+		if (touched) {
+			receiverGameObject.SendMessage ("On_JoystickMove", Moving ());
+		}
+	}
+
+	MovingJoystick Moving ()
+	{
+		return new MovingJoystick { joystickAxis = axis, joystickValue = new Vector2 (axis.x * speed.x, axis.y * speed.y) };
 	}
 
 	public void Release ()
