@@ -69,7 +69,8 @@ public static class GameScene
 	{
 		GameObject g = Make (name, parent, position);
 		g.AddComponent<Rigidbody> ();
-		Box (g, new Vector3 (0, 1, 0), new Vector3 (2, 2, 2));
+		// Enemy.Init places a croc 2 above the water, where Unity's gravity would drop it: its collider sits 2 lower
+		Box (g, new Vector3 (0, type == Constants.EnemyType.kEnemyCroc ? -1 : 1, 0), new Vector3 (2, 2, 2));
 		Enemy e = g.AddComponent<Enemy> ();
 		e.type = type;
 		e.canAttack = attacker;
@@ -223,7 +224,7 @@ public static class GameScene
 		gc.wolfBossGroup = Group ("WolfBossGroup", "WolfSVBig", Constants.EnemyType.kEnemyWolf, new Vector3 (-400, 0, -400), out gc.wolfBossItem);
 		gc.bearBossGroup = Group ("BearBossGroup", "Bear_Polar_LowpolyBig", Constants.EnemyType.kEnemyBear, new Vector3 (500, 0, -500), out gc.bearBossItem);
 		gc.lionBossGroup = Group ("LionBossGroup", "LIONBoss", Constants.EnemyType.kEnemyLion, new Vector3 (-600, 0, 0), out gc.lionBossItem);
-		gc.crocBossGroup = Group ("CrocBossGroup", "CROCODILEBoss", Constants.EnemyType.kEnemyCroc, new Vector3 (250, 0.5f, -60), out gc.crocBossItem);
+		gc.crocBossGroup = Group ("CrocBossGroup", "CROCODILEBoss", Constants.EnemyType.kEnemyCroc, new Vector3 (250, 2.5f, -60), out gc.crocBossItem);
 		gc.greyBeardEnemyClanGroup = Group ("GreyClanGroup", "GreyClan", Constants.EnemyType.kEnemyWolf, new Vector3 (-500, 0, -700), out gc.greyBeardEnemyItem);
 		gc.mountainEnemyClanGroup = Group ("MountainClanGroup", "MountainClan", Constants.EnemyType.kEnemyGoat, new Vector3 (-700, 0, 500), out gc.mountainEnemyItem);
 		gc.shadowEnemyClanGroup = Group ("ShadowClanGroup", "ShadowClan", Constants.EnemyType.kEnemySnake, new Vector3 (700, 0, 700), out gc.shadowEnemyItem);
@@ -233,7 +234,7 @@ public static class GameScene
 		gc.wolfSuperBossGroup = Group ("WolfSuperBossGroup", "WolfSVBigBoss", Constants.EnemyType.kEnemyWolf, new Vector3 (-800, 0, -800), out gc.wolfSuperBossItem);
 		gc.bearSuperBossGroup = Group ("BearSuperBossGroup", "Bear_Polar_LowpolyBigSuper", Constants.EnemyType.kEnemyBear, new Vector3 (800, 0, -800), out gc.bearSuperBossItem);
 		gc.lionSuperBossGroup = Group ("LionSuperBossGroup", "LIONBossSuper", Constants.EnemyType.kEnemyLion, new Vector3 (0, 0, 800), out gc.lionSuperBossItem);
-		gc.crocSuperBossGroup = Group ("CrocSuperBossGroup", "CROCODILEBossSuper", Constants.EnemyType.kEnemyCroc, new Vector3 (300, 0.5f, 60), out gc.crocSuperBossItem);
+		gc.crocSuperBossGroup = Group ("CrocSuperBossGroup", "CROCODILEBossSuper", Constants.EnemyType.kEnemyCroc, new Vector3 (300, 2.5f, 60), out gc.crocSuperBossItem);
 
 		EnemyCreatorPlace place = Make ("WolfDen", null, new Vector3 (0, 0, -70)).AddComponent<EnemyCreatorPlace> ();
 		place.smallEnemies = new Enemy[2];

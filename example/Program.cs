@@ -70,9 +70,19 @@ public static class Program
 		}
 	}
 
-	// a button click: the message goes to the object, its argument read as the method's parameter type
+	// a button click: the message goes to the object, its argument read as the method's parameter type;
+	// SetActive reaches any object of the scene, active or not, as a button's OnClick list can
 	static void Press (string objectName, string method, string arg)
 	{
+		if (method == "SetActive") {
+			GameObject any = Host.FindInScene (objectName);
+			if (any == null) {
+				Host.Print ("no object " + objectName);
+			} else {
+				any.SetActive (bool.Parse (arg));
+			}
+			return;
+		}
 		GameObject g = GameObject.Find (objectName);
 		if (g == null) {
 			Host.Print ("no active object " + objectName);
@@ -100,16 +110,21 @@ public static class Program
 		}
 		Host.Print ("panels: " + string.Join (", ", panels.Where (p => GameObject.Find (p) != null)));
 		Host.Print ("currency " + Controller.GetCurrency () + ", level " + Controller.GetLevel ());
+		foreach (Light l in UnityEngine.Object.FindObjectsOfType<Light> ()) {
+			Host.Print ("light " + l.name + ": shadows " + l.shadows);
+		}
 		KTPlayer player = UnityEngine.Object.FindObjectsOfType<KTPlayer> ().FirstOrDefault ();
 		if (player != null) {
-			Host.Print ("player at " + player.transform.position + " " + player.State);
+			Host.Print ("player at " + player.transform.position + " " + player.State + ", skin " + player.bodyRenderer.material.name);
 		}
 		foreach (Enemy e in UnityEngine.Object.FindObjectsOfType<Enemy> ()) {
 			Renderer r = e.model.GetComponent<Renderer> ();
 			if (r != null && r.isVisible) {
 				EnergyBar bar = e.energyBar;
-				Host.Print (string.Format ("enemy {0} {1} {2} bar {3}/{4} {5} at {6}", e.name, e.Type, e.State, bar.valueCurrent, bar.valueMax,
-					bar.GetComponent<FilledRendererUGUI> ().spriteBarColor, e.transform.position));
+				Animation anim = e.model.GetComponent<Animation> ();
+				AnimationState clip = anim.Cast<AnimationState> ().FirstOrDefault (s => anim.IsPlaying (s.name));
+				Host.Print (string.Format ("enemy {0} {1} {2} {3} bar {4}/{5} {6} at {7}", e.name, e.Type, e.State, clip == null ? "-" : clip.name,
+					bar.valueCurrent, bar.valueMax, bar.GetComponent<FilledRendererUGUI> ().spriteBarColor, e.transform.position));
 			}
 		}
 	}

@@ -1,5 +1,6 @@
 // Stand-in for Unity's engine (not Unity's code): animation, audio, rendering, camera, light and UI components.
-// Nothing is drawn or heard: a sound played prints a line.
+// Nothing is drawn or heard: a sound played prints a line, with its volume when not 1.
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using EngineHost;
@@ -19,7 +20,8 @@ namespace UnityEngine
 		public float length { get { return clip.length; } }
 	}
 
-	public class Animation : Behaviour
+	// enumerates its states, as Unity's Animation does
+	public class Animation : Behaviour, IEnumerable
 	{
 		Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState> ();
 		string playing;
@@ -30,13 +32,18 @@ namespace UnityEngine
 		public void CrossFade (string name) { if (this [name] != null) playing = name; }
 		public bool IsPlaying (string name) { return playing != null && playing == name; }
 		public void Stop () { playing = null; }
+		public IEnumerator GetEnumerator () { return states.Values.GetEnumerator (); }
 	}
 
 	public class AudioSource : Behaviour
 	{
 		public float volume = 1;
 		public bool isPlaying { get; private set; }
-		public void Play () { isPlaying = true; Host.Print ("sound: " + name); }
+		public void Play ()
+		{
+			isPlaying = true;
+			Host.Print ("sound: " + name + (volume != 1 ? " (volume " + volume.ToString (System.Globalization.CultureInfo.InvariantCulture) + ")" : ""));
+		}
 		public void Stop () { isPlaying = false; }
 	}
 

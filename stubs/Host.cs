@@ -41,6 +41,9 @@ namespace EngineHost
 
 		public static void Print (string line) { Output (line); }
 
+		// an object of the loaded scene by name, active or not, as a button's OnClick list holds it
+		public static GameObject FindInScene (string name) { return Objects.FirstOrDefault (g => g.name == name && !g.asset); }
+
 		public static void RegisterScene (string name, Action build) { scenes [name] = build; }
 
 		// clears every object, timer, key, saved preference and clock: a fresh engine
