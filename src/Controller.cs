@@ -7,7 +7,7 @@ public static class Controller {
 	public static int adventureNumber = PlayerPrefs.GetInt ("AdventureNumber", 1);
 	public static int maxAdventures = 3;
 
-	public static int battleEnemyCount = 10;
+	public static int battleEnemyCount = 5;
 	public static bool shouldSwitchToUpgrades;
 
 	public const string removeAdsInApp = "remove_ads", adventurePoints30000InApp = "adventure_points_30000", adventurePoints99000InApp = "adventure_points_99000";

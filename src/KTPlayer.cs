@@ -28,13 +28,13 @@ public class KTPlayer : MonoBehaviour {
 	}
 
 	void OnCollisionEnter (Collision other) {
-		if (other.gameObject.CompareTag ("Water")) {
+		if (other.gameObject.CompareTag ("Water") && Controller.GetGameType () != Constants.GameType.kGameTypeBattles) {
 			GameController.SharedController ().enemyGenerator.SetEnemyPlacementForWater ();
 		}
 	}
 
 	void OnCollisionExit (Collision other) {
-		if (other.gameObject.CompareTag ("Water")) {
+		if (other.gameObject.CompareTag ("Water") && Controller.GetGameType () != Constants.GameType.kGameTypeBattles) {
 			GameController.SharedController ().enemyGenerator.SetEnemyPlacementForLand ();
 		}
 	}

@@ -16,6 +16,10 @@ public class UIController : MonoBehaviour {
 	public Slider waterSlider;
 	public Slider staminaSlider;
 
+	void Start () {
+		UpdateMenuUI ();
+	}
+
 	public void SetMessageText (string text) {
 		messageText.text = text;
 	}
