@@ -30,9 +30,8 @@ public class JobTests : Play
 	public void JoystickWalksRunsAndStops ()
 	{
 		Begin ();
-		Do ("wait 5", "joystick 0 1", "wait 1");
-		Assert.Equal (Constants.PlayerState.kPlayerRunning, Player.State);
-		Assert.InRange (Player.transform.position.z, 9, 11);
+		Do ("wait 5", "joystick 0 1", "wait 1", "show");
+		Assert.Contains ("player at (0.0, 0.0, 10.0) kPlayerRunning, skin Brown", output);
 		Do ("joystick 0.3 0.2", "wait 1");
 		Assert.Equal (Constants.PlayerState.kPlayerWalking, Player.State);
 		Do ("release", "wait 1");
@@ -65,24 +64,29 @@ public class JobTests : Play
 	public void AttackerChasesAndAttacksWhileOthersFlee ()
 	{
 		Begin ();
-		WaitFor (() => Generated ().Any (e => !e.canAttack && e.State == State.kEnemyRunning), 30);
+		Enemy runner = null;
+		WaitFor (() => (runner = Generated ().FirstOrDefault (e => !e.canAttack && e.State == State.kEnemyRunning)) != null, 30);
 		WaitFor (() => Generated ().Any (e => e.State == State.kEnemyAttacking), 30);
 		Enemy attacker = Generated ().First (e => e.State == State.kEnemyAttacking);
 		Assert.True (attacker.canAttack);
-		Assert.True (attacker.model.GetComponent<Animation> ().IsPlaying ("Attack"));
+		Do ("show");
+		Assert.Contains (output, l => l.StartsWith ("enemy " + attacker.name + " ") && l.Contains (" kEnemyAttacking Attack bar "));
 		WaitFor (() => Health < 100, 1);
+		WaitFor (() => runner.State == State.kEnemyIdle, 30);
+		Do ("wait 1.5");
+		Vector3 stopped = runner.transform.position;
+		Do ("wait 2");
+		Assert.Equal (stopped, runner.transform.position);
 	}
 
 	[Fact]
 	public void HitsLowerHealthUntilThePlayerDies ()
 	{
 		Begin ();
-		Game.uiController.healthSlider.value = 22;
-		Game.ApplyPlayerDamage (5);
-		Assert.True (Played ("LowEnergy"));
+		WaitFor (() => Played ("LowEnergy"), 120);
 		Assert.Equal ("Low Energy", Text ("MessageText"));
-		Game.ApplyPlayerDamage (20);
-		Assert.Equal (Constants.PlayerState.kPlayerDead, Player.State);
+		WaitFor (() => Player.State == Constants.PlayerState.kPlayerDead, 60);
+		Assert.Equal (0, Health);
 		Assert.True (Shown ("GameOverItems") && Played ("GameOver"));
 		Do ("press GameController RefillEverything");
 		Assert.Equal (100, Health);
@@ -155,6 +159,7 @@ public class JobTests : Play
 	public void MateUnderAttackDiesWhenNotSaved ()
 	{
 		Begin ("Mate3=1");
+		Player.invincible = true;
 		FamilyMember mate = Player.familyMembers [2];
 		WaitFor (() => Message == "Your Mate Is Under Attack\nreturn home", 250);
 		Do ("wait 179");
@@ -166,16 +171,17 @@ public class JobTests : Play
 	[Fact]
 	public void BattleIsWonAfterTheCountOfKills ()
 	{
-		Controller.battleEnemyCount = 2;
 		Begin ("GameType=1");
+		Player.transform.position = new Vector3 (250, 0, 0);
 		Do ("wait 5");
 		Assert.True (Played ("BattleStart"));
 		Assert.Empty (Get<EnemyGenerator> ("EnemyGenerator").enemyPool.GetComponentsInChildren<Enemy> (true));
-		Kill (Get<Enemy> ("DenBear"));
+		foreach (string name in new[] { "DenWolf1", "DenWolf2", "DenBear", "GOATBoss" }) {
+			Kill (Get<Enemy> (name));
+		}
 		Assert.False (Shown ("GameOverItems"));
-		Kill (Get<Enemy> ("GOATBoss"));
-		Assert.True (Shown ("GameOverItems"));
-		Controller.battleEnemyCount = 10;
+		Kill (Get<Enemy> ("WolfSVBig"));
+		Assert.True (Shown ("GameOverItems") && Played ("GameOver"));
 	}
 
 	[Fact]
@@ -229,18 +235,24 @@ public class JobTests : Play
 	[Fact]
 	public void MenuPausesAndButtonsNavigate ()
 	{
-		Begin ();
+		Begin ("Currency=300");
 		Do ("wait 5", "joystick 0 1", "wait 0.5");
 		Game.ShowingMap = true;
 		Do ("press GameController MenuPressed");
 		Assert.Equal (0, Time.timeScale);
 		Assert.True (Shown ("MenuUI") && Shown ("FullMiniMap"));
+		Assert.Equal ("300", Text ("MenuCurrencyText"));
 		Assert.False (Shown ("GameUI") || Shown ("Joystick"));
 		Assert.False (Player.runningSource.isPlaying);
 		Do ("press GameController ShowEditScreen");
 		PlayerPrefs.SetInt ("Skin", 2);
-		Do ("press GameController HideEditScreen");
-		Assert.Equal ("White", Player.bodyRenderer.material.name);
+		Do ("press GameController HideEditScreen", "show");
+		Assert.EndsWith (", skin White", output.Last (l => l.StartsWith ("player at")));
+		Do ("press MenuUI SetActive false", "press GameUI SetActive true", "press Joystick SetActive true", "press GameController PauseGame false");
+		Assert.True (Shown ("Joystick") && Shown ("MiniMap") && !Shown ("MenuUI"));
+		float z = Player.transform.position.z;
+		Do ("joystick 0 1", "wait 1");
+		Assert.Equal (z + 10, Player.transform.position.z, 1);
 		Do ("press GameController RestartPressed", "wait 0.02");
 		Assert.Equal (2, output.Count (l => l == "level loaded: GameScene"));
 		Do ("press GameController UpgradesPressed", "wait 0.02");
@@ -279,16 +291,19 @@ public class JobTests : Play
 		Assert.True (Played ("NightBackground"));
 		Assert.All (Generated (), e => Assert.Equal (0.25f, e.deathSource.volume));
 		Assert.Equal (0.25f, Controller.GetSFXValue ());
+		WaitFor (() => output.Any (l => l.EndsWith (" attack (volume 0.25)")), 30);
 	}
 
 	[Fact]
 	public void ShadowsFollowTheQuality ()
 	{
 		Begin ();
-		Assert.Equal (LightShadows.Soft, Get<Light> ("Sun").shadows);
+		Do ("show");
+		Assert.Contains ("light Sun: shadows Soft", output);
 		Host.Reset ();
 		Begin ("Quality=1");
-		Assert.Equal (LightShadows.None, Get<Light> ("Sun").shadows);
+		Do ("show");
+		Assert.Contains ("light Sun: shadows None", output);
 	}
 
 	[Fact]

@@ -11,7 +11,7 @@ public class RuleTests : Play
 	static string Ground (Enemy e)
 	{
 		RaycastHit hit;
-		Physics.Raycast (e.transform.position + new Vector3 (0, 0.01f, 0), Vector3.down, out hit);
+		Physics.Raycast (e.GetComponent<Collider> ().bounds.center, Vector3.down, out hit);
 		return hit.collider.tag;
 	}
 
@@ -27,17 +27,22 @@ public class RuleTests : Play
 		Assert.All (added, e => Assert.Equal (Type.kEnemySnake, e.Type));
 	}
 
+	static bool Swimming (Enemy e)
+	{
+		return e.State == State.kEnemyRunning && e.model.GetComponent<Animation> ().IsPlaying ("Swim");
+	}
+
 	[Fact]
 	public void WaterTakesOnlySwimmersAndLandNone ()
 	{
 		Begin ();
+		Player.invincible = true;
 		Player.transform.position = new Vector3 (250, 0, 0);
-		Do ("wait 12");
+		WaitFor (() => Generated (Type.kEnemyCroc).Any (Swimming), 40);
+		WaitFor (() => Generated (Type.kEnemyFish).Any (Swimming), 40);
 		Enemy[] all = Generated ();
-		Assert.Contains (all, e => Ground (e) == "Water" && (e.Type == Type.kEnemyFish || e.Type == Type.kEnemyCroc));
 		Assert.DoesNotContain (all, e => Ground (e) == "Water" && (e.Type == Type.kEnemyRabbit || e.Type == Type.kEnemyEagle || e.Type == Type.kEnemySnake));
 		Assert.DoesNotContain (all, e => Ground (e) == "Terrain" && (e.Type == Type.kEnemyFish || e.Type == Type.kEnemyCroc));
-		Assert.Contains (all, e => e.State == State.kEnemyRunning && e.model.GetComponent<Animation> ().IsPlaying ("Swim"));
 	}
 
 	[Fact]
@@ -149,7 +154,9 @@ public class RuleTests : Play
 	public void JoystickIgnoredWhilePaused ()
 	{
 		Begin ();
-		Do ("press GameController PauseGame true", "joystick 0 1", "press GameController PauseGame false", "wait 1");
+		Do ("press GameController PauseGame true", "joystick 0 1", "wait 1");
+		Assert.Equal (Constants.PlayerState.kPlayerIdle, Player.State);
+		Do ("release", "press GameController PauseGame false", "wait 1");
 		Assert.Equal (Vector3.zero, Player.transform.position);
 	}
 
