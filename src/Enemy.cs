@@ -405,9 +405,10 @@ public class Enemy : MonoBehaviour
 		{
 			distance = Vector3.Distance (myTransform.position, playerTransform.position);
 			
-			if (!isColliderTriggerEnemy && distance > 300)
+			if (!isColliderTriggerEnemy && distance > 300 && !IsFree ()) // a free one was removed already
 			{
 				Die (false);
+				Remove ();
 			}
 		}
 	}
@@ -1136,6 +1137,7 @@ public class Enemy : MonoBehaviour
 		{
 			isSafe = true;
 			state = Constants.EnemyState.kEnemyIdle;
+			CancelInvoke ("DecreasePlayerHealth");
         	PlayIdleAnimation ();
 			StopLooking ();
 		}

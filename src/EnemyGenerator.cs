@@ -353,6 +353,10 @@ public class EnemyGenerator : MonoBehaviour
 			}
 
 		}
+		else
+		{
+			totalEnemies--; // not placed: not in the count that PlaceEnemies adds
+		}
 	}
 
 	FamilyMember GetMateToAttack()

@@ -52,11 +52,7 @@ public class JobTests : Play
 		Assert.True (pool.Count (e => e.gameObject.activeSelf) > placed.Length);
 		Enemy far = pool.First (e => e.gameObject.activeSelf);
 		far.transform.position = new Vector3 (0, 0, -305);
-		WaitFor (() => far.State == State.kEnemyDead, 5.1f);
-		Assert.True (far.gameObject.activeSelf);
-		Player.transform.position = new Vector3 (0, 0, 100);
-		Do ("wait 0.1");
-		Assert.False (far.gameObject.activeSelf);
+		WaitFor (() => !far.gameObject.activeSelf, 5.1f);
 		Assert.True (far.IsFree ());
 	}
 
@@ -72,6 +68,12 @@ public class JobTests : Play
 		Do ("show");
 		Assert.Contains (output, l => l.StartsWith ("enemy " + attacker.name + " ") && l.Contains (" kEnemyAttacking Attack bar "));
 		WaitFor (() => Health < 100, 1);
+		Vector3 at = Player.transform.position;
+		Player.transform.position = attacker.transform.position + new Vector3 (0, 0, 60);
+		WaitFor (() => attacker.State == State.kEnemyIdle, 1);
+		Do ("wait 2");
+		Assert.Equal (State.kEnemyIdle, attacker.State);
+		Player.transform.position = at;
 		WaitFor (() => runner.State == State.kEnemyIdle, 30);
 		Do ("wait 1.5");
 		Vector3 stopped = runner.transform.position;

@@ -19,12 +19,19 @@ public class RuleTests : Play
 	public void SnakeAreaMakesTheNextGroupSnakes ()
 	{
 		Begin ();
+		Player.invincible = true;
 		Enemy[] before = Generated ();
 		Player.transform.position = new Vector3 (-300, 0, 300);
 		Do ("wait 6");
 		Enemy[] added = Generated ().Except (before).Where (e => e.State != State.kEnemyFree).ToArray ();
 		Assert.NotEmpty (added);
 		Assert.All (added, e => Assert.Equal (Type.kEnemySnake, e.Type));
+		// groups that find no free snake are not counted, so placing goes on outside the area
+		Do ("wait 120");
+		Player.transform.position = new Vector3 (-300, 0, 180);
+		before = Generated ();
+		Do ("wait 12.1");
+		Assert.Contains (Generated ().Except (before), e => e.State != State.kEnemyFree);
 	}
 
 	static bool Swimming (Enemy e)
