@@ -842,7 +842,7 @@ public class GameController : MonoBehaviour {
 	}
 
 	public void AdventuresPlayClicked() {
-		if (HasGameStarted == false)
+		if (state != Constants.GameState.kGameStateEnded)
 		{
 			state = Constants.GameState.kGameStateStarted;
 		} else {

@@ -190,7 +190,10 @@ public class JobTests : Play
 	public void AdventureEndsWhenItsTargetsAreKilled ()
 	{
 		Controller.adventureNumber = 1;
-		Begin ("GameType=2");
+		Load ("GameType=2");
+		Do ("wait 0.6", "press GameController AdventuresPlayClicked", "press GameController PauseGame false", "wait 1.6");
+		Assert.Equal (1, Controller.adventureNumber);
+		Assert.Equal (1, output.Count (l => l.StartsWith ("level")));
 		for (int i = 0; i < 3; i++) {
 			Assert.False (Shown ("GameOverItems"));
 			Do ("wait 6");
