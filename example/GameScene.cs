@@ -219,14 +219,14 @@ public static class GameScene
 		gc.maxTerrainXPos = 1000;
 		gc.maxTerrainZPos = 1000;
 
-		gc.goatBossGroup = Group ("GoatBossGroup", "GOATBoss", Constants.EnemyType.kEnemyGoat, new Vector3 (-150, 0, -150), out gc.goatBossItem, task);
+		gc.goatBossGroup = Group ("GoatBossGroup", "GOATBoss", Constants.EnemyType.kEnemyGoat, new Vector3 (-150, 0, -150), out gc.goatBossItem);
 		gc.snakeBossGroup = Group ("SnakeBossGroup", "GIANT_VIPERBoss", Constants.EnemyType.kEnemySnake, new Vector3 (-350, 0, 250), out gc.sakeBossItem);
 		gc.wolfBossGroup = Group ("WolfBossGroup", "WolfSVBig", Constants.EnemyType.kEnemyWolf, new Vector3 (-400, 0, -400), out gc.wolfBossItem);
 		gc.bearBossGroup = Group ("BearBossGroup", "Bear_Polar_LowpolyBig", Constants.EnemyType.kEnemyBear, new Vector3 (500, 0, -500), out gc.bearBossItem);
 		gc.lionBossGroup = Group ("LionBossGroup", "LIONBoss", Constants.EnemyType.kEnemyLion, new Vector3 (-600, 0, 0), out gc.lionBossItem);
 		gc.crocBossGroup = Group ("CrocBossGroup", "CROCODILEBoss", Constants.EnemyType.kEnemyCroc, new Vector3 (250, 2.5f, -60), out gc.crocBossItem);
 		gc.greyBeardEnemyClanGroup = Group ("GreyClanGroup", "GreyClan", Constants.EnemyType.kEnemyWolf, new Vector3 (-500, 0, -700), out gc.greyBeardEnemyItem);
-		gc.mountainEnemyClanGroup = Group ("MountainClanGroup", "MountainClan", Constants.EnemyType.kEnemyGoat, new Vector3 (-700, 0, 500), out gc.mountainEnemyItem);
+		gc.mountainEnemyClanGroup = Group ("MountainClanGroup", "MountainClan", Constants.EnemyType.kEnemyGoat, new Vector3 (-700, 0, 500), out gc.mountainEnemyItem, task);
 		gc.shadowEnemyClanGroup = Group ("ShadowClanGroup", "ShadowClan", Constants.EnemyType.kEnemySnake, new Vector3 (700, 0, 700), out gc.shadowEnemyItem);
 		gc.shortHairEnemyClanGroup = Group ("ShortHairClanGroup", "ShortHairClan", Constants.EnemyType.kEnemyBear, new Vector3 (700, 0, -700), out gc.shortHairEnemyItem);
 		gc.goatSuperBossGroup = Group ("GoatSuperBossGroup", "GOATBossSuper", Constants.EnemyType.kEnemyGoat, new Vector3 (-800, 0, 800), out gc.goatSuperBossItem);

@@ -109,7 +109,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void DefeatingABossUnlocksItsTaskAndSchedulesTheClan ()
+	public void DefeatingABossSchedulesTheClanWhoseDefeatCompletesTheTask ()
 	{
 		Begin ();
 		Player.invincible = true;
@@ -117,7 +117,7 @@ public class JobTests : Play
 		Assert.True (Controller.IsGoatBossUnlocked ());
 		Assert.Equal ("Boss Defeated", Message);
 		Assert.True (Played ("BossDefeated"));
-		Assert.Equal ("Defeat the Mountain Clan", Game.uiController.helpText.text);
+		Assert.False (Shown ("ClanTask"));
 		Do ("wait 1");
 		Assert.False (Get<Enemy> ("GOATBoss").GetComponent<Rigidbody> ());
 		Assert.False (Get<Enemy> ("GOATBoss").GetComponentInChildren<RagdollSwitcher> ().GetComponentInChildren<Rigidbody> ().isKinematic);
@@ -127,6 +127,8 @@ public class JobTests : Play
 		Kill (Get<Enemy> ("MountainClan"));
 		Assert.True (Controller.IsEnemyClanKilled (2));
 		Assert.Equal ("Clan Boss Defeated!", Message);
+		Assert.True (Shown ("ClanTask"));
+		Assert.Equal ("Defeat the Mountain Clan", Game.uiController.helpText.text);
 	}
 
 	[Fact]
