@@ -1145,7 +1145,7 @@ public class Enemy : MonoBehaviour
 	
 	public bool ApplyDamage (int playerDamage)
 	{
-		bool flag = false;
+		bool killed = false;
 		
 		if (state != Constants.EnemyState.kEnemyDead)
 		{
@@ -1153,14 +1153,13 @@ public class Enemy : MonoBehaviour
 			
 			energyBar.SetValueCurrent (health);
 			
-			float val = ((float)health / (float)maxHealth) * 100;
-			int percent = (int) val;
+			int percent = (int) (((float)health / maxHealth) * 100);
 			
 			if (health <= 0) // die
 			{
 				UpdateStats ();
 				Die (true);
-				flag = true;
+				killed = true;
 			}
 			
 			if (percent <= 10)
@@ -1181,7 +1180,7 @@ public class Enemy : MonoBehaviour
 			}
 		}
 		
-		return flag;
+		return killed;
 	}
 	
 	public bool Remove ()

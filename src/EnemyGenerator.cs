@@ -57,7 +57,7 @@ public class EnemyGenerator : MonoBehaviour
 		{
 			for (int i = 0; i < maxCount; i++) 
 			{
-				Enemy enemy = Instantiate (enemies [index]) as Enemy;
+				Enemy enemy = Instantiate (enemies [index]);
 
 				enemy.Reset ();
 				enemy.EnableComponents (false);
@@ -73,7 +73,7 @@ public class EnemyGenerator : MonoBehaviour
 	{
 		Enemy enemy = null;
 		Constants.EnemyType newType = GetEnemyTypeToAdd (Constants.EnemyType.kEnemyNone);
-		bool shouldCotinue = true;
+		bool shouldContinue = true;
 		int counter = 0;
 
 		do
@@ -90,7 +90,7 @@ public class EnemyGenerator : MonoBehaviour
 
 			if(enemy!=null)
 			{
-				shouldCotinue = false;
+				shouldContinue = false;
 			}
 
 			else 
@@ -99,7 +99,7 @@ public class EnemyGenerator : MonoBehaviour
 				if(newType == Constants.EnemyType.kEnemyNone)
 				{
 					enemy=null;
-					shouldCotinue=false;
+					shouldContinue=false;
 				}
 			}
 
@@ -110,7 +110,7 @@ public class EnemyGenerator : MonoBehaviour
 				break;
 			}
 
-		}while(shouldCotinue);
+		}while(shouldContinue);
 
 		return enemy;
 	}
@@ -459,7 +459,7 @@ public class EnemyGenerator : MonoBehaviour
 
 	void AddSpecialEnemy (Enemy prefab, Vector3 pos) 
 	{
-		Enemy enemy = Instantiate (prefab) as Enemy;
+		Enemy enemy = Instantiate (prefab);
 
 		enemy.Reset ();
 
@@ -476,8 +476,6 @@ public class EnemyGenerator : MonoBehaviour
 
 	void CalculateMaxEnemies()
 	{
-		int level = Controller.GetLevel();
-
 		maxEnemies = maxBear + maxCroc + maxEagle + maxFish + maxGoat + maxLion + maxRabbit + maxSnake + maxWolf;
 	}
 
