@@ -134,12 +134,6 @@ public class GameController : MonoBehaviour {
 
 		isUsingControls = false;
 
-		int lvl = Controller.GetLevel ();
-
-		if (lvl > 30) {
-			lvl = 30;
-		}
-
 		collectedCurrency = 0;
 		battleWonCount = 0;
 		adventuresCompleteBonus = 0;
@@ -149,15 +143,13 @@ public class GameController : MonoBehaviour {
 
 		extraCount = 0;
 
-		int currLevel = Controller.GetLevel ();
+		prevLevel = Controller.GetLevel ();
 		uiController.UpdateGameplayLevel ();
-		prevLevel = currLevel;
 
 		UpdateData (0);
 		state = Constants.GameState.kGameStateNotStarted;
 
-		Constants.ExtraType ex = Constants.ExtraType.kExtraNone;
-		adventuresExtra = ex;
+		adventuresExtra = Constants.ExtraType.kExtraNone;
 
 		adventuresEnemyParent = Constants.EnemyType.kEnemyNone;
 
@@ -166,15 +158,10 @@ public class GameController : MonoBehaviour {
 		} else {
 			Constants.AdventuresData ads = Controller.GetAdventuresData ();
 
-
-			string head = ads.Heading ();
-			string desc = ads.Description ();
-
 			adventuresCompleteBonus = ads.BonusValue ();
 
-			ex = ads.Extra ();
 			extraCount = ads.ExtraCount ();
-			adventuresExtra = ex;
+			adventuresExtra = ads.Extra ();
 
 			adventuresCompleteValues = new int[ads.KillCount ().Length];
 			adventuresEnemyTypes = new Constants.EnemyType[ads.TargetType ().Length];
@@ -298,7 +285,7 @@ public class GameController : MonoBehaviour {
 		bool lionSuperBoss = false;
 		bool wolfSuperBoss = false;
 		bool goatSuperBoss = false;
-		bool sakeSuperBoss = false;
+		bool snakeSuperBoss = false;
 		bool crocSuperBoss = false;
 
 		if (!Controller.IsGoatBossUnlocked () || (Controller.IsEnemyClanKilled (2))) {
@@ -339,7 +326,7 @@ public class GameController : MonoBehaviour {
 		if (!Controller.IsSnakeBossUnlocked () || (Controller.IsEnemyClanKilled (3))) {
 			shadowClan = false;
 			if (Controller.IsEnemyClanKilled (3) && !Controller.IsSnakeSuperBossUnlocked()) {
-				sakeSuperBoss = true;
+				snakeSuperBoss = true;
 			}
 		}
 		else {
@@ -353,66 +340,66 @@ public class GameController : MonoBehaviour {
 
 		ShowEnemyClanOrBossGroup (lionSuperBossGroup, lionSuperBossItem, lionSuperBoss);
 		ShowEnemyClanOrBossGroup (goatSuperBossGroup, goatSuperBossItem, goatSuperBoss);
-		ShowEnemyClanOrBossGroup (snakeSuperBossGroup, sakeSuperBossItem, sakeSuperBoss);
+		ShowEnemyClanOrBossGroup (snakeSuperBossGroup, sakeSuperBossItem, snakeSuperBoss);
 		ShowEnemyClanOrBossGroup (wolfSuperBossGroup, wolfSuperBossItem, wolfSuperBoss);
 		ShowEnemyClanOrBossGroup (crocSuperBossGroup, crocSuperBossItem, crocSuperBoss);
 		ShowEnemyClanOrBossGroup (bearSuperBossGroup, bearSuperBossItem, bearSuperBoss);
 
-		bool lionBossTemp = false;
-		bool snakeBossTemp = false;
-		bool crocBossTemp = false;
-		bool wolfBossTemp = false;
-		bool bearBossTemp = false;
-		bool goatBossTemp = false;
+		bool lionBoss = false;
+		bool snakeBoss = false;
+		bool crocBoss = false;
+		bool wolfBoss = false;
+		bool bearBoss = false;
+		bool goatBoss = false;
 
 		if (Controller.IsLionBossUnlocked ()) {
 			lionBossGroup.SetActive (false);
-			lionBossTemp = false;
+			lionBoss = false;
 		} else {
-			lionBossTemp = true;
+			lionBoss = true;
 		}
 
 		if (Controller.IsSnakeBossUnlocked ()) {
 			snakeBossGroup.SetActive (false);
-			snakeBossTemp = false;
+			snakeBoss = false;
 		} else {
-			snakeBossTemp = true;
+			snakeBoss = true;
 		}
 
 		if (Controller.IsCrocBossUnlocked ()) {
 			crocBossGroup.SetActive (false);
-			crocBossTemp = false;
+			crocBoss = false;
 		} else {
-			crocBossTemp = true;
+			crocBoss = true;
 		}
 
 		if (Controller.IsWolfBossUnlocked ()) {
 			wolfBossGroup.SetActive (false);
-			wolfBossTemp = false;
+			wolfBoss = false;
 		} else {
-			wolfBossTemp = true;
+			wolfBoss = true;
 		}
 
 		if (Controller.IsBearBossUnlocked ()) {
 			bearBossGroup.SetActive (false);
-			bearBossTemp = false;
+			bearBoss = false;
 		} else {
-			bearBossTemp = true;
+			bearBoss = true;
 		}
 
 		if (Controller.IsGoatBossUnlocked ()) {
 			goatBossGroup.SetActive (false);
-			goatBossTemp = false;
+			goatBoss = false;
 		} else {
-			goatBossTemp = true;
+			goatBoss = true;
 		}
 
-		ShowEnemyClanOrBossGroup (lionBossGroup, lionBossItem, lionBossTemp);
-		ShowEnemyClanOrBossGroup (goatBossGroup, goatBossItem, goatBossTemp);
-		ShowEnemyClanOrBossGroup (snakeBossGroup, sakeBossItem, snakeBossTemp);
-		ShowEnemyClanOrBossGroup (wolfBossGroup, wolfBossItem, wolfBossTemp);
-		ShowEnemyClanOrBossGroup (crocBossGroup, crocBossItem, crocBossTemp);
-		ShowEnemyClanOrBossGroup (bearBossGroup, bearBossItem, bearBossTemp);
+		ShowEnemyClanOrBossGroup (lionBossGroup, lionBossItem, lionBoss);
+		ShowEnemyClanOrBossGroup (goatBossGroup, goatBossItem, goatBoss);
+		ShowEnemyClanOrBossGroup (snakeBossGroup, sakeBossItem, snakeBoss);
+		ShowEnemyClanOrBossGroup (wolfBossGroup, wolfBossItem, wolfBoss);
+		ShowEnemyClanOrBossGroup (crocBossGroup, crocBossItem, crocBoss);
+		ShowEnemyClanOrBossGroup (bearBossGroup, bearBossItem, bearBoss);
 	}
 
 	IEnumerator HideLoadingPanel()
@@ -536,8 +523,8 @@ public class GameController : MonoBehaviour {
 				UpdateGameOverUI ();
 			}
 
-			int temp = Controller.GetGamePlayCount ();
-			if (temp % 2 == 0 && temp > 1) {
+			int gamePlayCount = Controller.GetGamePlayCount ();
+			if (gamePlayCount % 2 == 0 && gamePlayCount > 1) {
 				AdManager.ShowInterstial (false);
 			}
 
@@ -619,12 +606,12 @@ public class GameController : MonoBehaviour {
 	}
 
 	void Move(Vector2 movingVal, float yAxis) {
-		Constants.PlayerState state = Constants.PlayerState.kPlayerWalking;
+		Constants.PlayerState playerState = Constants.PlayerState.kPlayerWalking;
 		if (yAxis >= 0.5) {
-			state = Constants.PlayerState.kPlayerRunning;
+			playerState = Constants.PlayerState.kPlayerRunning;
 		}
 
-		player.Move (movingVal, state);
+		player.Move (movingVal, playerState);
 	}
 
 	void CheckKeyboardControls() {
@@ -732,10 +719,7 @@ public class GameController : MonoBehaviour {
 
 			soundManager.PlayLevelUpSound ();
 
-			int num = 5;
-			string text = "Level Up";
-
-			ShowAchNotification (text, num);
+			ShowAchNotification ("Level Up", 5);
 		}
 		if (val > 0) {
 			if (Controller.GetGameType () == Constants.GameType.kGameTypeBattles) {
@@ -869,12 +853,12 @@ public class GameController : MonoBehaviour {
 
 	public void AskForHelp() {
 
-		Constants.HelpState state = player.CallFamilyMembers ();
+		Constants.HelpState helpState = player.CallFamilyMembers ();
 
-		if (player.State != Constants.PlayerState.kPlayerDead && state != Constants.HelpState.kHelpNoEnemy) {
+		if (player.State != Constants.PlayerState.kPlayerDead && helpState != Constants.HelpState.kHelpNoEnemy) {
 			string helpText = "You don't have any Clan yet";
 
-			if (state == Constants.HelpState.kHelpOn) {
+			if (helpState == Constants.HelpState.kHelpOn) {
 				helpText = "Help is on the Way";
 
 			}
@@ -1147,7 +1131,7 @@ public class GameController : MonoBehaviour {
 	}
 
 	public void SwitchShadows() {
-		if ((int)Controller.GetQuality () != 0 || Application.platform == RuntimePlatform.Android) {
+		if (Controller.GetQuality () != 0 || Application.platform == RuntimePlatform.Android) {
 			shadowsLight.shadows = LightShadows.None;
 		} else {
 			shadowsLight.shadows = LightShadows.Soft;
