@@ -1,4 +1,4 @@
-// One short test a job of design B, each driven through the scene as a player drives it.
+// One short test for each part of the game, driven through the scene as a player drives it.
 using System.Linq;
 using EngineHost;
 using UnityEngine;
